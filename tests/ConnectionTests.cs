@@ -3,7 +3,7 @@
  */
 using System;
 using System.Collections.Concurrent;
-using System.IO;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -37,6 +37,19 @@ namespace Tests
             return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { title, data }) + "&sup;");
         }
 
+        /// <summary>
+        /// The next request the handler sent, read one byte at a time up to the split string.
+        /// </summary>
+        private string Request()
+        {
+            var bytes = new List<byte>();
+            while (!Encoding.UTF8.GetString(bytes.ToArray()).EndsWith("&sup;"))
+            {
+                bytes.Add((byte)_server.ReadByte());
+            }
+            return Encoding.UTF8.GetString(bytes.ToArray());
+        }
+
         [Fact]
         public void RequestGoesOutUnderItsReplyTitleAndAReplyReachesItsEvent()
         {
@@ -44,13 +57,7 @@ namespace Tests
             _handler.eventAdvertisement += a => ad.TrySetResult(a);
             _handler.register("张三", "pw", "pw", "12345", "");
 
-            var sent = new StringBuilder();
-            var reader = new StreamReader(_server, Encoding.UTF8);
-            while (!sent.ToString().EndsWith("&sup;"))
-            {
-                sent.Append((char)reader.Read());
-            }
-            Assert.Equal("{\"title\":\"reg\",\"data\":\"{\\\"username\\\":\\\"张三\\\",\\\"password\\\":\\\"pw\\\",\\\"repassword\\\":\\\"pw\\\",\\\"qq\\\":\\\"12345\\\",\\\"code\\\":\\\"\\\",\\\"soft_id\\\":\\\"7\\\"}\"}&sup;", sent.ToString());
+            Assert.Equal("{\"title\":\"reg\",\"data\":\"{\\\"username\\\":\\\"张三\\\",\\\"password\\\":\\\"pw\\\",\\\"repassword\\\":\\\"pw\\\",\\\"qq\\\":\\\"12345\\\",\\\"code\\\":\\\"\\\",\\\"soft_id\\\":\\\"7\\\"}\"}&sup;", Request());
 
             _server.Write(Packet("ad", "{\"url\":\"https://example.com/\",\"qq2\":[\"1\"]}"));
             Assert.Equal("https://example.com/", Wait.For(ad).url);
@@ -114,6 +121,29 @@ namespace Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Assert.Throws<SockQuitException>(() => new UserBaseMsgHandler("127.0.0.1", port, "7", _box));
+        }
+
+        [Fact]
+        public void MalformedLoginIsShownAndRaisesNoLoginEvent()
+        {
+            var loggedIn = false;
+            _handler.eventLogin += ok => loggedIn = true;
+            _handler.ReceiveAnalyticDataToView("{\"username\":\"a\",\"over_time\":\"never\"}", "login");
+            var shown = _box.WaitFor(m => m.Length == 3);
+            Assert.Contains("FormatException", shown[0]);
+            Assert.Equal("login", shown[1]);
+            Assert.False(loggedIn);
+            Assert.True(_handler.UserExpiry);
+        }
+
+        [Fact]
+        public void RechargeCodeRaisesRechargeSuccessAndAsksForMembershipTime()
+        {
+            var recharged = new TaskCompletionSource<bool>();
+            _handler.eventRechargeSuccess += () => recharged.TrySetResult(true);
+            _handler.ReceiveAnalyticDataToView("{}", "rechargeCode");
+            Assert.True(Wait.For(recharged));
+            Assert.StartsWith("{\"title\":\"membertime\"", Request());
         }
     }
 }

@@ -3,8 +3,12 @@
  */
 using System;
 using System.Collections.Concurrent;
+using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Socket.MsgHandler;
 using Socket.SocketBase;
+using Stubs;
 
 namespace Tests
 {
@@ -38,6 +42,49 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// The stand-in server that the tests share, started on a free port.
+    /// </summary>
+    static class Stand
+    {
+        private static StringWriter _console = new StringWriter();
+        private static TextWriter _sms = TextWriter.Synchronized(_console);
+        public static StandInServer Server = new StandInServer(_sms);
+        public static int Port = Server.Start(0);
+        private static int _count;
+
+        public static UserBaseMsgHandler Handler(IMsgBox box = null)
+        {
+            return new UserBaseMsgHandler("127.0.0.1", Port, "1", box ?? new RecordingMsgBox());
+        }
+
+        /// <summary>
+        /// A name or phone number that no other test uses.
+        /// </summary>
+        public static string NewName(string prefix)
+        {
+            return prefix + DateTime.Now.ToString("HHmmss") + System.Threading.Interlocked.Increment(ref _count).ToString("D3");
+        }
+
+        /// <summary>
+        /// Asks a phone code and returns the one that the stand-in's SMS gateway prints for it.
+        /// </summary>
+        public static string SmsCode(UserBaseMsgHandler handler, string phone)
+        {
+            Func<MatchCollection> codes = () =>
+            {
+                lock (_sms)
+                {
+                    return Regex.Matches(_console.ToString(), "短信验证码 " + phone + " (\\d+)");
+                }
+            };
+            var before = codes().Count;
+            handler.sendVertifyCode("1", phone);
+            Wait.Until(() => codes().Count > before);
+            return codes()[before].Groups[1].Value;
+        }
+    }
+
     static class Wait
     {
         public static T For<T>(TaskCompletionSource<T> result, int seconds = 5)
@@ -47,6 +94,33 @@ namespace Tests
                 throw new TimeoutException();
             }
             return result.Task.Result;
+        }
+
+        /// <summary>
+        /// Subscribes to an event, sends the request and waits for the event's first value.
+        /// </summary>
+        public static T Reply<T>(Action<Action<T>> subscribe, Action request, int seconds = 5)
+        {
+            var result = new TaskCompletionSource<T>();
+            subscribe(r => result.TrySetResult(r));
+            request();
+            return For(result, seconds);
+        }
+
+        /// <summary>
+        /// Polls until the condition holds, for up to the given seconds.
+        /// </summary>
+        public static void Until(Func<bool> condition, int seconds = 5)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException();
+                }
+                System.Threading.Thread.Sleep(50);
+            }
         }
     }
 }
