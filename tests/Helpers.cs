@@ -107,6 +107,15 @@ namespace Tests
             return For(result, seconds);
         }
 
+        public static T Take<T>(BlockingCollection<T> values, int seconds = 5)
+        {
+            if (!values.TryTake(out var value, TimeSpan.FromSeconds(seconds)))
+            {
+                throw new TimeoutException();
+            }
+            return value;
+        }
+
         /// <summary>
         /// Polls until the condition holds, for up to the given seconds.
         /// </summary>

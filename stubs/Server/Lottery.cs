@@ -63,6 +63,10 @@ namespace Stubs
         /// </summary>
         public PlanResult Plan(string name, int phaseCount, DateTime now, bool allDay)
         {
+            if (phaseCount < 1)
+            {
+                throw new InvalidOperationException("期数至少为1");
+            }
             var group = lotteryData.planname.First(g => g.content.Contains(name));
             var position = group.content.IndexOf(name) % Digits;
             var latest = Latest(now);
