@@ -120,9 +120,11 @@ namespace Tests
             _api.lotteryId = "3";
             var draws = new BlockingCollection<nextPlan>();
             _api.EventNewLotteryLoadComPletion += draws.Add;
+            _api.GetOnePlanResult("2", "计划员一", "十位定位", false);
+            Wait.Take(_results);
             _api.NewPlay(true);
             var first = Wait.Take(draws);
-            _api.GetOnePlanResult("2", "计划员一", "十位定位", false);
+            // The first draw that the API sees is new to it too.
             Wait.Take(_results);
 
             Assert.NotEqual(first.num, Wait.Take(draws, 20).num);

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -68,14 +69,13 @@ namespace Tests
         {
             var pages = new BlockingCollection<HomePageData>();
             _handler.eventRecieveHomePageData += pages.Add;
-            var bytes = Packet("HomePageXW", "{\"Disclaimer\":\"免责声明\"}");
+            var bytes = Packet("HomePageXW", "{\"Disclaimer\":\"免责声明\"}").Concat(Packet("HomePageXW", "{\"Disclaimer\":\"第二条\"}")).ToArray();
+            // The first read ends inside 免; the second holds the rest of that packet and all of the next.
             var cut = Array.IndexOf(bytes, Encoding.UTF8.GetBytes("免")[0]) + 1;
 
             _server.Write(bytes, 0, cut);
-            _server.Flush();
             Thread.Sleep(300);
             _server.Write(bytes, cut, bytes.Length - cut);
-            _server.Write(Packet("HomePageXW", "{\"Disclaimer\":\"第二条\"}"));
 
             Assert.True(pages.TryTake(out var first, 5000));
             Assert.True(pages.TryTake(out var second, 5000));
