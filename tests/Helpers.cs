@@ -1,5 +1,6 @@
 /*
- * Test helpers: a message box that records what it is asked to show, and waiting for a result.
+ * Test helpers: a message box that records what it is asked to show, the stand-in server that the
+ * tests share, and waiting for a result.
  */
 using System;
 using System.Collections.Concurrent;
