@@ -225,5 +225,25 @@ namespace Tests
             var points = Wait.Reply<ReturnIntegral>(a => handler.eventReceiveReturnIntegral += a, () => handler.GetReturnIntegral(handler.code, name, "1"));
             Assert.Equal("0", points.score);
         }
+
+        [Fact]
+        public void LogoutEndsTheHeartbeat()
+        {
+            var server = new StandInServer(TextWriter.Null);
+            var port = server.Start(0);
+            var handler = new UserBaseMsgHandler("127.0.0.1", port, "1", _box);
+            var name = Register(handler);
+            Login(handler, name);
+            handler.ExitLogin();
+            server.DropConnections();
+
+            // A heartbeat still running would build a new connection and log in again, forcing
+            // the account's next login out.
+            var other = new UserBaseMsgHandler("127.0.0.1", port, "1", new RecordingMsgBox());
+            Login(other, name);
+            var forcedOut = new System.Threading.Tasks.TaskCompletionSource<bool>();
+            other.evnetUserDueHandle = () => forcedOut.TrySetResult(true);
+            Assert.False(forcedOut.Task.Wait(20000));
+        }
     }
 }

@@ -480,7 +480,7 @@ namespace Socket.MsgHandler
 
                 // A heartbeat thread starts on every accepted login reply, including the one after
                 // a reconnect; the previous one ends on its own after sending that login and
-                // running ConnetNewPlay.
+                // running ConnetNewPlay, or, on any other login reply, when it next wakes.
                 threadHead = new Thread(() =>
                 {
                     Head();
@@ -1032,7 +1032,8 @@ namespace Socket.MsgHandler
         {
             // Marks the session as ended for the countdown thread and for later login replies,
             // then runs the evnetUserDueHandle callback. It runs when the current connection
-            // raises eventQuitLogin, and callers may also invoke it directly.
+            // raises eventQuitLogin, and callers may also invoke it directly. The heartbeat thread
+            // ends too, when it next wakes.
             this.threadExit = true;
             if (evnetUserDueHandle != null)
             {
@@ -1052,6 +1053,9 @@ namespace Socket.MsgHandler
                 HeartBeatRetrun = false;
                 this._server.Heartbeat();
                 Thread.Sleep(9000);
+                // Ends after logout, or once a later login reply has started another heartbeat
+                // thread.
+                if (threadExit || threadHead != Thread.CurrentThread) { return; }
                 // No reply arrived: ExitLogin is detached so the dropped connection's quit event
                 // no longer logs the user out, then that connection is disposed and a replacement
                 // is built.
