@@ -5,6 +5,7 @@
  * build up in the static planData. Each change to planData rewrites the text box, a temp file and
  * the result list. A new-draw event redraws the number buttons and arms the push flag, so the next
  * all-day result raises eventPushQQData once.
+ * With no plan checked or all-day mode off, no such result comes and it is raised at once.
  */
 using CaiShen.API;
 using CaiShen.ChildWindow;
@@ -247,10 +248,11 @@ namespace CaiShen.View
                     }
 
                     // Arms the one-shot push; OnEventAllPlanResultLoadComPletion fires it when the
-                    // next all-day result arrives.
+                    // next all-day result arrives. With no plan checked or all-day mode off no
+                    // such result comes, so it fires now.
                     push = true;
 
-                    if (AllPlanRef == null)
+                    if (AllPlanRef.Count == 0 || !isAllDay)
                     {
                         InvokeEventPushQQData();
                         push = false;
