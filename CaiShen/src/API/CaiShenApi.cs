@@ -50,8 +50,8 @@ namespace CaiShen.API
         //开奖倒计时定时器
         private Timer _newPlayTimer;
 
-        public CaiShenApi(string uri, int prot, string softId, IMsgBox msgBox, string splitStr = "&sup;")
-            : base(uri, prot, softId, msgBox, splitStr)
+        public CaiShenApi(string uri, int port, string softId, IMsgBox msgBox, string splitStr = "&sup;")
+            : base(uri, port, softId, msgBox, splitStr)
         {
             // Once the countdown reaches zero, asks for the new draw each second until it comes.
             _newPlayTimer = new Timer(state =>

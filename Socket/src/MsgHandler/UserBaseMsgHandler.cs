@@ -109,7 +109,7 @@ namespace Socket.MsgHandler
         /// Together with _uri, these keep the constructor arguments so Head can build a replacement
         /// ServerApi with the same settings.
         /// </summary>
-        private int _prot;
+        private int _port;
         private string _softId;
         private string _splitStr;
         //心跳线程定时器
@@ -194,13 +194,13 @@ namespace Socket.MsgHandler
         /// ReceiveAnalyticDataToView. It keeps every argument so Head can rebuild an identical
         /// connection later.
         /// </summary>
-        public UserBaseMsgHandler(string uri, int prot, string softId, IMsgBox msgBox, string splitStr = "&sup;")
+        public UserBaseMsgHandler(string uri, int port, string softId, IMsgBox msgBox, string splitStr = "&sup;")
         {
-            _server = new ServerApi(uri, prot, softId, this, msgBox, splitStr);
+            _server = new ServerApi(uri, port, softId, this, msgBox, splitStr);
             _msgbox = msgBox;
             _splitStr = splitStr;
             _softId = softId;
-            _prot = prot;
+            _port = port;
             _uri = uri;
             // Logout handling is attached to this first connection; Head detaches it from a
             // dropped connection and attaches it to the replacement.
@@ -1066,7 +1066,7 @@ namespace Socket.MsgHandler
                     Thread.Sleep(100);
                     try
                     {
-                        _server = new ServerApi(this._uri, this._prot, _softId, this, _msgbox, _splitStr);
+                        _server = new ServerApi(this._uri, this._port, _softId, this, _msgbox, _splitStr);
                     }
                     catch (SockQuitException)
                     {

@@ -35,18 +35,18 @@ namespace Socket.SocketBase
         private string _username;
 
         /// <summary>
-        /// Connects to uri:prot and starts the reading thread; throws SockQuitException when it
+        /// Connects to uri:port and starts the reading thread; throws SockQuitException when it
         /// cannot connect.
         /// </summary>
-        public ServerApi(string uri, int prot, string softId, IMsgHandler handler, IMsgBox msgBox, string splitStr)
+        public ServerApi(string uri, int port, string softId, IMsgHandler handler, IMsgBox msgBox, string splitStr)
         {
             try
             {
-                _client = new TcpClient(uri, prot);
+                _client = new TcpClient(uri, port);
             }
             catch (SocketException ex)
             {
-                throw new SockQuitException("无法连接服务器 " + uri + ":" + prot, ex);
+                throw new SockQuitException("无法连接服务器 " + uri + ":" + port, ex);
             }
             _stream = _client.GetStream();
             _softId = softId;
