@@ -92,7 +92,7 @@ namespace Socket.MsgHandler
         //计算用户剩余时间线程
         private Thread threadRefRemainingTime;
         //心跳连接线程
-        private Thread threadHead;
+        private Thread threadHeartbeat;
         //查留用户剩余时间
         protected string _UserName;
         //用户剩余时间
@@ -106,8 +106,8 @@ namespace Socket.MsgHandler
         //重连使用
         private string _uri;
         /// <summary>
-        /// Together with _uri, these keep the constructor arguments so Head can build a replacement
-        /// ServerApi with the same settings.
+        /// Together with _uri, these keep the constructor arguments so Heartbeat can build a
+        /// replacement ServerApi with the same settings.
         /// </summary>
         private int _port;
         private string _softId;
@@ -121,11 +121,11 @@ namespace Socket.MsgHandler
         /// </summary>
         public bool HeartBeatRetrun;
         /// <summary>
-        /// Set by Head just before it logs in on a replacement connection. The next login reply
+        /// Set by Heartbeat just before it logs in on a replacement connection. The next login reply
         /// then only starts a heartbeat thread and returns, leaving the countdown thread, user name
         /// and eventLogin untouched; ReceiveLogin clears the flag.
         /// </summary>
-        private bool _headReconnet;
+        private bool _heartbeatReconnect;
 
         /// <summary>
         /// Shows fixed success messages, and through the three-argument Show it also shows
@@ -191,7 +191,7 @@ namespace Socket.MsgHandler
 
         /// <summary>
         /// Builds the connection immediately, passing this handler so replies come back to
-        /// ReceiveAnalyticDataToView. It keeps every argument so Head can rebuild an identical
+        /// ReceiveAnalyticDataToView. It keeps every argument so Heartbeat can rebuild an identical
         /// connection later.
         /// </summary>
         public UserBaseMsgHandler(string uri, int port, string softId, IMsgBox msgBox, string splitStr = "&sup;")
@@ -202,7 +202,7 @@ namespace Socket.MsgHandler
             _softId = softId;
             _port = port;
             _uri = uri;
-            // Logout handling is attached to this first connection; Head detaches it from a
+            // Logout handling is attached to this first connection; Heartbeat detaches it from a
             // dropped connection and attaches it to the replacement.
             _server.eventQuitLogin += ExitLogin;
         }
@@ -326,7 +326,7 @@ namespace Socket.MsgHandler
         /// <param name="pass"></param>
         public void Login(string userid, string pass)
         {
-            // The password stays in memory because Head replays it when it logs in on a
+            // The password stays in memory because Heartbeat replays it when it logs in on a
             // replacement connection.
             _userid = userid;
             _password = pass;
@@ -481,20 +481,20 @@ namespace Socket.MsgHandler
                 // A heartbeat thread starts on every accepted login reply, including the one after
                 // a reconnect; the previous one ends on its own after sending that login and
                 // running ConnetNewPlay, or, on any other login reply, when it next wakes.
-                threadHead = new Thread(() =>
+                threadHeartbeat = new Thread(() =>
                 {
-                    Head();
+                    Heartbeat();
                 });
                 // Background threads do not keep the process alive when it exits.
-                threadHead.IsBackground = true;
-                threadHead.Name = "心跳线程";
-                threadHead.Start();
+                threadHeartbeat.IsBackground = true;
+                threadHeartbeat.Name = "心跳线程";
+                threadHeartbeat.Start();
 
                 // A reconnect login stops here, because the countdown thread is still running and
                 // the session state from the first login still holds.
-                if (_headReconnet)
+                if (_heartbeatReconnect)
                 {
-                    _headReconnet = false;
+                    _heartbeatReconnect = false;
                     Console.WriteLine("connet 重连成功！");
                     return;
                 }
@@ -1044,7 +1044,7 @@ namespace Socket.MsgHandler
         /// <summary>
         /// 心跳线程
         /// </summary>
-        private void Head()
+        private void Heartbeat()
         {
             // Each pass clears the flag, sends a heartbeat and waits nine seconds; if a reply sets
             // the flag in that window, the loop repeats.
@@ -1055,7 +1055,7 @@ namespace Socket.MsgHandler
                 Thread.Sleep(9000);
                 // Ends after logout, or once a later login reply has started another heartbeat
                 // thread.
-                if (threadExit || threadHead != Thread.CurrentThread) { return; }
+                if (threadExit || threadHeartbeat != Thread.CurrentThread) { return; }
                 // No reply arrived: ExitLogin is detached so the dropped connection's quit event
                 // no longer logs the user out, then that connection is disposed and a replacement
                 // is built.
@@ -1081,7 +1081,7 @@ namespace Socket.MsgHandler
             // Re-attaches logout handling, marks the next login reply as a reconnect, and logs in
             // with the name from the last login reply and the saved password.
             _server.eventQuitLogin += ExitLogin;
-            _headReconnet = true;
+            _heartbeatReconnect = true;
             _server.Login(_UserName, _password);
             // Waits two seconds before the ConnetNewPlay hook, then the thread ends; the reconnect
             // login reply starts the next heartbeat thread.
