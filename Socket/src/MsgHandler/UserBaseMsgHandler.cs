@@ -761,10 +761,10 @@ namespace Socket.MsgHandler
         /// <param name="data"></param>
         private void ReceiveOmissionAnalysisData(string data)
         {
-            List<Omission> Popularity = Json<List<Omission>>(data);
+            List<Omission> omissions = Json<List<Omission>>(data);
             if (eventReceiveOmissionAnalysisData != null)
             {
-                eventReceiveOmissionAnalysisData(Popularity);
+                eventReceiveOmissionAnalysisData(omissions);
             }
         }
         /// <summary>
