@@ -204,8 +204,7 @@ namespace CaiShen.View
             Planner_Data = obj;
             ThreadHelper.ViewThreadExecute(loadPlan);
             var dataTemp = Planner_Data.Find((i) => { return i.lotteryId == lotteryIds_Data[0].Lottery_id; });
-            var dataTemp1 = dataTemp.lotteryData;
-            var planTemp = dataTemp1.planname;
+            var planTemp = dataTemp.lotteryData.planname;
 
             // Blocks the event's calling thread for 200 ms before the planner buttons and the
             // new-plan request are queued to the UI thread.
@@ -379,11 +378,11 @@ namespace CaiShen.View
             PlanComboBox.UpdateLayout();
             PlanComboBox.SelectedIndex = 0;
             phaseCount.SelectedIndex = 0;
-            var a = LotteryData.planname;
+            var planTemp = LotteryData.planname;
             // A null planname leaves the previous lottery's toggle buttons on screen.
-            if (a != null)
+            if (planTemp != null)
             { //空的话应该是计划出现问题
-                loadPlanners(a);
+                loadPlanners(planTemp);
             }
             // Clears results a second time, then requests the new draw and the draw history for
             // the new lottery.
@@ -413,10 +412,10 @@ namespace CaiShen.View
                 for (int counttemp = 0; counttemp < count; counttemp++)
                 {
                     var temp = new ToggleButton() { Style = (Style)this.FindResource("planToggleButton"), Content = c[counttemp], ContextMenu = new ContextMenu() };
-                    var x = new MenuItem();
-                    x.Header = "收藏";
-                    x.Click += CollectPlan;
-                    temp.ContextMenu.Items.Add(x);
+                    var collectItem = new MenuItem();
+                    collectItem.Header = "收藏";
+                    collectItem.Click += CollectPlan;
+                    temp.ContextMenu.Items.Add(collectItem);
 
 
                     /*分到指定的模块*/
@@ -518,7 +517,7 @@ namespace CaiShen.View
                 CollectedPlan t = new CollectedPlan();
                 t.num = 1;
                 t.lotteryName = lname;
-                t.planName = PhaseCount + "-" + title + "-" + Pname;
+                t.planName = wholePlanName;
                 t.updateTime = DateTime.Now.ToString();
                 c.cPlans.Add(t);
                 ConfigHelper.config = c;
@@ -529,10 +528,9 @@ namespace CaiShen.View
                 var c = ConfigHelper.config;
                 var col = new CollectedPlan();
                 col.lotteryName = lname;
-                col.planName = PhaseCount + "-" + title + "-" + Pname;
+                col.planName = wholePlanName;
                 col.updateTime = DateTime.Now.ToString();
-                var length = c.cPlans.Count();
-                col.num = length + 1;
+                col.num = c.cPlans.Count() + 1;
                 c.cPlans.Add(col);
             }
             ConfigHelper.SaveConfig();
