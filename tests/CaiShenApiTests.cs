@@ -1,5 +1,5 @@
 /*
- * One test a job of the plan page, through CaiShenApi and PlanData against the stand-in server.
+ * Tests of what the plan page asks of CaiShenApi and PlanData, against the stand-in server.
  */
 using System;
 using System.Collections.Concurrent;

@@ -1,5 +1,5 @@
 /*
- * One test a job of UserBaseMsgHandler, against the stand-in server.
+ * Tests of what UserBaseMsgHandler does for the program, against the stand-in server.
  */
 using System.Collections.Generic;
 using System.IO;
